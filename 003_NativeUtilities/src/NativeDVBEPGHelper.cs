@@ -1,0 +1,120 @@
+#nullable disable
+
+using System;
+
+namespace NativeUtilities
+{
+    public enum AudioType
+    {
+        AUDTYPE_AC3 = 1,
+        AUDTYPE_MPEG1_LAYER2 = 2,
+        /// <summary>
+        /// Shares the value 1 with AUDTYPE_AC3, so an AC3 value and "none" cannot be told apart,
+        /// and converting 1 to a name can give either one.
+        /// </summary>
+        AUDTYPE_NONE = 1
+    };
+
+    public enum DeviceType
+    {
+        /// <summary>
+        /// Members are numbered from 0 in this order, so reordering changes their stored values.
+        /// </summary>
+        TYPE_DVBS,
+        TYPE_DVBT,
+        TYPE_DVBC,
+        TYPE_ATSC,
+        TYPE_FILE_DVB,
+        TYPE_FILE_ATSC
+    };
+
+    public enum VideoType
+    {
+        VIDTYPE_NONE = 0,
+        VIDTYPE_MPEG2 = 1,
+        VIDTYPE_H264 = 2
+    };
+
+    public partial class BDARecorder
+    {
+        private unsafe IBaseFilter* pNetworkProvider = null;
+        private unsafe IBaseFilter* tunerFilter = null;
+        private unsafe ITuningSpace* pTuningSpace = null;
+        private unsafe IFilterGraph2* pGB = null;
+        private unsafe IBDA_SignalStatistics* pSigStats = null;
+        private unsafe IUnknown* pDVRMSRecUnk = null;
+
+        private DeviceType deviceType;
+
+        private int serviceID;
+        private int pmtPID = 0;
+        private int audioPID = 0;
+        private int videoPID = 0;
+        private int teletextPID = 0;
+        private int diseqc;
+        private int diseqcMode;
+        private bool h264VideoStream = false;
+        private bool ac3 = false;
+        private int uDvbsPolarization = 0;
+        private int specialTuningMode = 0;
+        private unsafe _AMMediaType* videoMediaType = null;
+        private unsafe _AMMediaType* audioMediaType = null;
+        private unsafe Mpeg2SectionParser* mpeg2EPGParser = null;
+        private bool parserInitialized = false;
+        private bool recordingTransportStream = false;
+        private bool usingSSMux = false;
+        private bool usingDVRMSMux = false;
+        private bool canShowEncryptedChannels = false;
+        private bool useTwinHanCI = false;
+        private bool useFireDTVCI = false;
+        private bool enablePsiParser = false;
+        private bool enableDvbSubtitles = false;
+        private bool scanning = false;
+
+        private string videoPinName;
+        private string audioPinName;
+        private uint rotID = 0;
+
+        private AudioType currentAudioPinType;
+        private VideoType currentVideoPinType = VideoType.VIDTYPE_NONE;
+
+        private string muxFilterName;
+        private string currentTransponder;
+        private string currentFilename;
+
+        // Constructor
+        public unsafe BDARecorder()
+        {
+            pGB = null;
+            mpeg2EPGParser = null;
+        }
+
+        public string StartRecording(string cardType, int board, string filename, IntPtr hwnd, CALRILOR.Public.ChannelTuning channelTuning, int lnbLOF1, int lnbSwitch, int lnbLOF2, int diseqc, bool powered)
+        {
+            // Forwards with the trailing flag set to false.
+            return StartRecording(cardType, board, filename, hwnd, channelTuning, lnbLOF1, lnbSwitch, lnbLOF2, diseqc, powered, false);
+        }
+
+        public unsafe int EpgListingCount()
+        {
+            // With no parser yet the count is 0 instead of a native call on a null pointer.
+            if (mpeg2EPGParser != null)
+            {
+                return NativeDefs.libraryMPEG2EPGPtrGetDataFieldsSize(mpeg2EPGParser);
+            }
+
+            return 0;
+        }
+
+        public int SubmitTuningRequest(string tuningRequest)
+        {
+            // Forwards with the flag set to false.
+            return SubmitTuningRequest(tuningRequest, false);
+        }
+
+        public void Dispose()
+        {
+            GC.SuppressFinalize(this);
+        }
+    };
+}
