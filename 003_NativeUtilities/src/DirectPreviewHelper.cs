@@ -29,10 +29,8 @@ namespace NativeUtilities
             // different form is passed.
             if (pPreview == null)
             {
-                // The window handle is narrowed to 32 bits, so this only holds in a 32-bit
-                // process.
-                ownerWindow = (HWND__*)form.Handle.ToInt32();
-                pPreview = NativeDefs.new_DirectPreview((HWND__*)form.Handle.ToInt32(), 0, countryCode, tuningType, channel);
+                ownerWindow = (HWND__*)form.Handle.ToPointer();
+                pPreview = NativeDefs.new_DirectPreview((HWND__*)form.Handle.ToPointer(), 0, countryCode, tuningType, channel);
             }
         }
 
@@ -42,7 +40,7 @@ namespace NativeUtilities
             {
                 // Throws if the image is not a Bitmap. Each call creates a new GDI bitmap handle
                 // that is not deleted here.
-                HBITMAP__* hBitmap = (HBITMAP__*)(image as Bitmap).GetHbitmap().ToInt32();
+                HBITMAP__* hBitmap = (HBITMAP__*)(image as Bitmap).GetHbitmap().ToPointer();
                 NativeDefs.useOverlayBitmap(pPreview, (HWND__*)ownerWindow, hBitmap);
             }
         }

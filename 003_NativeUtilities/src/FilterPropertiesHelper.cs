@@ -15,6 +15,11 @@ namespace NativeUtilities
         /// </summary>
         private unsafe FilterPropertiesNative* filterPropertiesNative;
 
+        public unsafe FilterPropertiesHelper()
+        {
+            filterPropertiesNative = NativeDefs.LoadFilterProperties();
+        }
+
         /// <summary>
         /// Call this method to save the properties
         /// </summary>

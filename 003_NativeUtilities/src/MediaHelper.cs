@@ -50,6 +50,31 @@ namespace NativeUtilities
         private const int PLAYING_MUSIC = 2;
         private const int PLAYING_DVD = 3;
 
+        private MediaHelper(string renderer)
+        {
+            switch (renderer.ToUpper())
+            {
+                case "VMR7":
+                    rendererType = RENDERER_VMR7;
+                    break;
+                case "OVERLAY":
+                    rendererType = RENDERER_OVERLAY;
+                    break;
+                case "XCARD":
+                    rendererType = RENDERER_XCARD;
+                    break;
+                case "PVR350":
+                    rendererType = RENDERER_PVR350;
+                    break;
+                default:
+                    rendererType = RENDERER_VMR9;
+                    break;
+            }
+            osdThread = new Thread(new ThreadStart(OSDUpdateThreadFunc));
+            osdThread.IsBackground = true;
+            osdThread.Start();
+        }
+
         /// <summary>
         /// Creates the shared instance of the MediaHelper type for the given renderer
         /// </summary>
@@ -92,6 +117,28 @@ namespace NativeUtilities
         public void overlayBitmap(Image image)
         {
             overlayBitmap(image, true);
+        }
+
+        /// <summary>
+        /// Queues the image for the OSD thread; show false hides the overlay.
+        /// </summary>
+        public void overlayBitmap(Image image, bool show)
+        {
+            lock (osdImageQueue)
+            {
+                hideOverlay = !show;
+                osdImageQueue.Enqueue(image);
+                Monitor.Pulse(osdImageQueue);
+            }
+        }
+
+        /// <summary>
+        /// Starts DVD playback on the renderer of this helper's type.
+        /// </summary>
+        public unsafe void playDVD(string dvdPath)
+        {
+            directShowHelper = NativeDefs.new_DirectShowDVD(rendererType, dvdPath);
+            playbackState = PLAYING_DVD;
         }
 
         public bool wantsMenuImages()
@@ -151,10 +198,42 @@ namespace NativeUtilities
 
         public void renderDesktopToOverlay()
         {
+            Rectangle bounds = Screen.PrimaryScreen.Bounds;
+            Bitmap desktop = new Bitmap(bounds.Width, bounds.Height);
+            using (Graphics graphics = Graphics.FromImage(desktop))
+            {
+                graphics.CopyFromScreen(bounds.Location, Point.Empty, bounds.Size);
+            }
+            overlayBitmap(desktop);
         }
 
-        public void OSDUpdateThreadFunc()
+        /// <summary>
+        /// Hands each queued image to the renderer, as a 32-bit ARGB bitmap of the image's size.
+        /// </summary>
+        public unsafe void OSDUpdateThreadFunc()
         {
+            while (running)
+            {
+                Image image;
+                lock (osdImageQueue)
+                {
+                    while (osdImageQueue.Count == 0)
+                    {
+                        Monitor.Wait(osdImageQueue);
+                    }
+                    image = (Image)osdImageQueue.Dequeue();
+                }
+                if (sizedBitmap == null || sizedBitmap.Size != image.Size)
+                {
+                    sizedBitmap = new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb);
+                }
+                using (Graphics graphics = Graphics.FromImage(sizedBitmap))
+                {
+                    graphics.Clear(Color.Transparent);
+                    graphics.DrawImage(image, 0, 0, image.Width, image.Height);
+                }
+                NativeDefs.SetOSDBitmap(rendererType, (HBITMAP__*)sizedBitmap.GetHbitmap().ToPointer(), osdTransparency, hideOverlay);
+            }
         }
 
         /// <summary>

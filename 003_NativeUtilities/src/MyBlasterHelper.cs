@@ -18,6 +18,11 @@ namespace NativeUtilities
             comPort = -1;
         }
 
+        public unsafe void Open()
+        {
+            NativeDefs.myHandle = NativeDefs.CreateFile("COM" + comPort);
+        }
+
         public unsafe void Close()
         {
             // Closes the shared NativeDefs handle, which affects every instance using it.

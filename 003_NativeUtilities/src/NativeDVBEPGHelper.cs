@@ -8,11 +8,7 @@ namespace NativeUtilities
     {
         AUDTYPE_AC3 = 1,
         AUDTYPE_MPEG1_LAYER2 = 2,
-        /// <summary>
-        /// Shares the value 1 with AUDTYPE_AC3, so an AC3 value and "none" cannot be told apart,
-        /// and converting 1 to a name can give either one.
-        /// </summary>
-        AUDTYPE_NONE = 1
+        AUDTYPE_NONE = 0
     };
 
     public enum DeviceType
@@ -95,6 +91,21 @@ namespace NativeUtilities
             return StartRecording(cardType, board, filename, hwnd, channelTuning, lnbLOF1, lnbSwitch, lnbLOF2, diseqc, powered, false);
         }
 
+        public unsafe string StartRecording(string cardType, int board, string filename, IntPtr hwnd, CALRILOR.Public.ChannelTuning channelTuning, int lnbLOF1, int lnbSwitch, int lnbLOF2, int diseqc, bool powered, bool recordTransportStream)
+        {
+            this.diseqc = diseqc;
+            recordingTransportStream = recordTransportStream;
+            currentFilename = filename;
+            pGB = NativeDefs.BuildGraph(cardType, board);
+            // The result is the file recorded into, or null when the channel can't be tuned.
+            if (SubmitTuningRequest(channelTuning.digitalTuningRequest) != 0)
+            {
+                return null;
+            }
+            NativeDefs.RunGraph(pGB, filename);
+            return currentFilename;
+        }
+
         public unsafe int EpgListingCount()
         {
             // With no parser yet the count is 0 instead of a native call on a null pointer.
@@ -110,6 +121,27 @@ namespace NativeUtilities
         {
             // Forwards with the flag set to false.
             return SubmitTuningRequest(tuningRequest, false);
+        }
+
+        /// <summary>
+        /// A request reads "T:transponder,serviceID", and may end in ":>" and the channel's name.
+        /// </summary>
+        public unsafe int SubmitTuningRequest(string tuningRequest, bool scanning)
+        {
+            this.scanning = scanning;
+            string request = tuningRequest.Substring(tuningRequest.IndexOf(':') + 1);
+            if (request.IndexOf(":>") != -1)
+            {
+                request = request.Substring(0, request.IndexOf(":>"));
+            }
+            currentTransponder = request.Substring(0, request.IndexOf(','));
+            serviceID = int.Parse(request.Substring(request.IndexOf(',') + 1));
+            int hr = NativeDefs.TuneGraph(pGB, currentTransponder + " " + serviceID);
+            if (mpeg2EPGParser == null)
+            {
+                mpeg2EPGParser = NativeDefs.new_Mpeg2SectionParser(pGB);
+            }
+            return hr;
         }
 
         public void Dispose()

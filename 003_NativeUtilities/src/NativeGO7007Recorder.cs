@@ -44,6 +44,21 @@ namespace NativeUtilities
             return StartRecording(cardType, recordingSource, videoStandard, qualitySetting, board, filename, channel, countryCode, tuningType, useStreamingEngineIfAvailable, false);
         }
 
+        public unsafe string StartRecording(string cardType, int recordingSource, string videoStandard, int qualitySetting, int board, string filename, int channel, int countryCode, int tuningType, bool useStreamingEngineIfAvailable, bool previewOnly)
+        {
+            this.cardType = cardType;
+            useStreamingEngine = useStreamingEngineIfAvailable;
+            requiresTuner = recordingSource == (int)GoRecordSource.GO_RECORD_FORMAT_TUNER || recordingSource == (int)GoRecordSource.GO_RECORD_FORMAT_TUNER_CONSTANT_CHANNEL;
+            pGB = NativeDefs.BuildGraph(cardType, board);
+            if (requiresTuner)
+            {
+                NativeDefs.TuneGraph(pGB, "channel " + channel);
+            }
+            // A preview runs the graph without writing a file.
+            NativeDefs.RunGraph(pGB, previewOnly ? null : filename);
+            return filename;
+        }
+
         public void Dispose()
         {
             GC.SuppressFinalize(this);

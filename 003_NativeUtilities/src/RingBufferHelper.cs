@@ -10,6 +10,17 @@ namespace NativeUtilities
         private unsafe void* hRingMutex;
         private unsafe void* hMappedMemory;
 
+        /// <summary>
+        /// Opens the control block and the mutex that the recorder publishes under the ring
+        /// buffer's name.
+        /// </summary>
+        public unsafe RingBufferHelper(string ringBufferName)
+        {
+            hMappedMemory = NativeDefs.OpenFileMapping(ringBufferName);
+            ringBufferCtrl = (RING_BUFFER_CTRL*)NativeDefs.MapViewOfFile(hMappedMemory);
+            hRingMutex = NativeDefs.OpenMutex(ringBufferName + "Mutex");
+        }
+
         public unsafe void ReleaseResources()
         {
             // Release the mapped view and the Windows handles

@@ -49,13 +49,13 @@ namespace Zap2itDataDirect {
         }
         
         /// <summary>
-        /// This asynchronous form takes DateTime values, whereas the synchronous download takes
-        /// strings.
+        /// This asynchronous form takes DateTime values and sends them as the strings that the
+        /// synchronous download takes.
         /// </summary>
         public System.IAsyncResult Begindownload(System.DateTime startTime, System.DateTime endTime, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("download", new object[] {
-                        startTime,
-                        endTime}, callback, asyncState);
+                        System.Xml.XmlConvert.ToString(startTime, System.Xml.XmlDateTimeSerializationMode.RoundtripKind),
+                        System.Xml.XmlConvert.ToString(endTime, System.Xml.XmlDateTimeSerializationMode.RoundtripKind)}, callback, asyncState);
         }
         
         public void Enddownload(System.IAsyncResult asyncResult) {

@@ -55,7 +55,7 @@ namespace CALRILOR.Public
 			}
 			if (logLevel == "error")
 			{
-				loggingLevel = Logger.WARNING;
+				loggingLevel = Logger.ERROR;
 			}
 		}
 		
@@ -94,7 +94,7 @@ namespace CALRILOR.Public
 						// Log files go beside this assembly's module file and are named after the
 						// AppDomain's friendly name.
 						string logFileDir = Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
-						logFileDir = logFileDir.Substring(0,logFileDir.LastIndexOf(@"\"));
+						logFileDir = logFileDir.Substring(0,logFileDir.LastIndexOf(Path.DirectorySeparatorChar));
 
 						// Order matters: -3 is dropped first so each move lands on a free name,
 						// keeping at most three old files. Each step swallows its own failure,
