@@ -231,7 +231,10 @@ namespace NativeUtilities
             {
                 g.recording = new StreamWriter(filename) { AutoFlush = true };
                 g.recording.WriteLine("stream from " + g.cardType);
-                g.recording.WriteLine("tuned " + g.tuning);
+                if (g.tuning != null)
+                {
+                    g.recording.WriteLine("tuned " + g.tuning);
+                }
             }
             return 0;
         }

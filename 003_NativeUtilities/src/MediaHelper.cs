@@ -120,14 +120,13 @@ namespace NativeUtilities
         }
 
         /// <summary>
-        /// Queues the image for the OSD thread; show false hides the overlay.
+        /// Queues the image for the OSD thread; show false queues a null, which hides the overlay.
         /// </summary>
         public void overlayBitmap(Image image, bool show)
         {
             lock (osdImageQueue)
             {
-                hideOverlay = !show;
-                osdImageQueue.Enqueue(image);
+                osdImageQueue.Enqueue(show ? image : null);
                 Monitor.Pulse(osdImageQueue);
             }
         }
@@ -222,6 +221,12 @@ namespace NativeUtilities
                         Monitor.Wait(osdImageQueue);
                     }
                     image = (Image)osdImageQueue.Dequeue();
+                }
+                hideOverlay = image == null;
+                if (hideOverlay)
+                {
+                    NativeDefs.SetOSDBitmap(rendererType, null, osdTransparency, hideOverlay);
+                    continue;
                 }
                 if (sizedBitmap == null || sizedBitmap.Size != image.Size)
                 {
