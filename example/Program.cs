@@ -11,7 +11,8 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        SkinHelper.setSkinDirectories(args[0], args[0]);
+        string skinFolder = System.IO.Path.GetFullPath(args[0]);
+        SkinHelper.setSkinDirectories(skinFolder, skinFolder);
         new SkinHelper(args[1], args[2]).getNamedImage(args[3]).Save(args[4], ImageFormat.Png);
         Console.WriteLine("Wrote " + args[4]);
 
