@@ -53,14 +53,16 @@ public class NativeTests
         NativeDefs.osdImages.Clear();
         media.overlayBitmap(Solid(Color.Red));
         media.overlayBitmap(Solid(Color.Lime));
+        media.overlayBitmap(Solid(Color.Blue));
         media.overlayBitmap(Solid(Color.Blue), false);
-        WaitForOsdImages(3);
+        WaitForOsdImages(4);
         Assert.Equal(Color.Red.ToArgb(), NativeDefs.osdImages[0].GetPixel(4, 4).ToArgb());
         Assert.Equal(Color.Lime.ToArgb(), NativeDefs.osdImages[1].GetPixel(4, 4).ToArgb());
-        Assert.Null(NativeDefs.osdImages[2]);
+        Assert.Equal(Color.Blue.ToArgb(), NativeDefs.osdImages[2].GetPixel(4, 4).ToArgb());
+        Assert.Null(NativeDefs.osdImages[3]);
         media.renderDesktopToOverlay();
-        WaitForOsdImages(4);
-        Assert.Equal(Screen.PrimaryScreen.Bounds.Size, NativeDefs.osdImages[3].Size);
+        WaitForOsdImages(5);
+        Assert.Equal(Screen.PrimaryScreen.Bounds.Size, NativeDefs.osdImages[4].Size);
         NativeDefs.configRead = true;
         media.forceConfigReload();
         Assert.False(NativeDefs.configRead);
@@ -113,6 +115,9 @@ public class NativeTests
         string svideo = Path.GetTempFileName();
         new GO7007Recorder().StartRecording("WIS TV403", (int)GoRecordSource.GO_RECORD_SOURCE_SVIDEO, "PAL", 0, 1, svideo, 5, 44, 1, false);
         Assert.Equal("stream from WIS TV403 1\n", File.ReadAllText(svideo));
+        string preview = Path.Combine(Path.GetTempPath(), "preview-only.mpg");
+        new GO7007Recorder().StartRecording("WIS TV403", (int)GoRecordSource.GO_RECORD_FORMAT_TUNER, "PAL", 0, 0, preview, 5, 44, 1, false, true);
+        Assert.False(File.Exists(preview));
     }
 
     [Fact]

@@ -223,21 +223,19 @@ namespace NativeUtilities
                     image = (Image)osdImageQueue.Dequeue();
                 }
                 hideOverlay = image == null;
-                if (hideOverlay)
+                if (!hideOverlay)
                 {
-                    NativeDefs.SetOSDBitmap(rendererType, null, osdTransparency, hideOverlay);
-                    continue;
+                    if (sizedBitmap == null || sizedBitmap.Size != image.Size)
+                    {
+                        sizedBitmap = new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb);
+                    }
+                    using (Graphics graphics = Graphics.FromImage(sizedBitmap))
+                    {
+                        graphics.Clear(Color.Transparent);
+                        graphics.DrawImage(image, 0, 0, image.Width, image.Height);
+                    }
                 }
-                if (sizedBitmap == null || sizedBitmap.Size != image.Size)
-                {
-                    sizedBitmap = new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb);
-                }
-                using (Graphics graphics = Graphics.FromImage(sizedBitmap))
-                {
-                    graphics.Clear(Color.Transparent);
-                    graphics.DrawImage(image, 0, 0, image.Width, image.Height);
-                }
-                NativeDefs.SetOSDBitmap(rendererType, (HBITMAP__*)sizedBitmap.GetHbitmap().ToPointer(), osdTransparency, hideOverlay);
+                NativeDefs.SetOSDBitmap(rendererType, hideOverlay ? null : (HBITMAP__*)sizedBitmap.GetHbitmap().ToPointer(), osdTransparency, hideOverlay);
             }
         }
 

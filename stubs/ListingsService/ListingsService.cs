@@ -32,7 +32,6 @@ namespace ListingsService
             probe.Stop();
             Url = "http://127.0.0.1:" + port + "/tvlistings/xtvdService";
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.AuthenticationSchemes = AuthenticationSchemes.Basic;
             listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
         }
@@ -46,14 +45,26 @@ namespace ListingsService
                 {
                     context = listener.GetContext();
                 }
-                catch (HttpListenerException)
+                catch (Exception)
                 {
                     return;
                 }
+                // The whole request is read before any answer, the challenge for credentials too.
+                XmlDocument request = new XmlDocument();
+                request.Load(context.Request.InputStream);
+                string authorization = context.Request.Headers["Authorization"];
+                if (authorization == null || !authorization.StartsWith("Basic "))
+                {
+                    context.Response.StatusCode = 401;
+                    context.Response.AddHeader("WWW-Authenticate", "Basic realm=\"xtvd\"");
+                    context.Response.Close();
+                    continue;
+                }
+                string[] credentials = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(6))).Split(new[] { ':' }, 2);
                 string body;
                 try
                 {
-                    body = "<soap:Body>" + Answer(context) + "</soap:Body>";
+                    body = "<soap:Body>" + Answer(request, credentials[0], credentials[1]) + "</soap:Body>";
                 }
                 catch (Exception e)
                 {
@@ -67,13 +78,12 @@ namespace ListingsService
             }
         }
 
-        private string Answer(HttpListenerContext context)
+        private string Answer(XmlDocument request, string user, string password)
         {
-            HttpListenerBasicIdentity identity = (HttpListenerBasicIdentity)context.User.Identity;
             XmlElement account = null;
             foreach (XmlElement candidate in listings.SelectNodes("/listings/account"))
             {
-                if (candidate.GetAttribute("user") == identity.Name && candidate.GetAttribute("password") == identity.Password)
+                if (candidate.GetAttribute("user") == user && candidate.GetAttribute("password") == password)
                 {
                     account = candidate;
                 }
@@ -82,8 +92,6 @@ namespace ListingsService
             {
                 throw new Exception("Invalid user name or password");
             }
-            XmlDocument request = new XmlDocument();
-            request.Load(context.Request.InputStream);
             XmlNode call = request.SelectSingleNode("/*[local-name()='Envelope']/*[local-name()='Body']/*");
             if (call.LocalName == "activate")
             {
@@ -91,10 +99,10 @@ namespace ListingsService
                 {
                     throw new Exception("Invalid activation key");
                 }
-                activated.Add(identity.Name);
+                activated.Add(user);
                 return "<activateResponse />";
             }
-            if (!activated.Contains(identity.Name))
+            if (!activated.Contains(user))
             {
                 throw new Exception("Account is not activated");
             }
