@@ -59,7 +59,7 @@ int SHGetMalloc(IMalloc **out)
 
 int SHGetSpecialFolderLocation(void *owner, int csidl, char **pidl)
 {
-    const char *home = getenv("HOME");
+    const char *home = getenv("HOME") ? getenv("HOME") : "";
     size_t i;
     *pidl = NULL;
     for (i = 0; i < sizeof folders / sizeof folders[0]; i++) {
