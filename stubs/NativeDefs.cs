@@ -54,8 +54,9 @@ namespace NativeUtilities
             fixed (DirectShowPlayerBase* p = &this)
             {
                 // A click on the menu's button starts the title.
-                NativeDefs.target<NativeDefs.DvdPlayer>(p).calls.Add("mouse click");
-                NativeDefs.target<NativeDefs.DvdPlayer>(p).inMainMenu = false;
+                NativeDefs.DvdPlayer player = NativeDefs.target<NativeDefs.DvdPlayer>(p);
+                player.calls.Add("mouse click");
+                player.inMainMenu = false;
             }
         }
         public bool isViewingMainMenu() { fixed (DirectShowPlayerBase* p = &this) return NativeDefs.target<NativeDefs.DvdPlayer>(p).inMainMenu; }
@@ -277,8 +278,9 @@ namespace NativeUtilities
         {
             byte[] buffer = new byte[count];
             Marshal.Copy((IntPtr)data, buffer, 0, count);
-            target<Stream>(h).Write(buffer, 0, count);
-            target<Stream>(h).Flush();
+            Stream port = target<Stream>(h);
+            port.Write(buffer, 0, count);
+            port.Flush();
             return 1;
         }
 
@@ -311,8 +313,9 @@ namespace NativeUtilities
 
         public static int UnmapViewOfFile(void* p)
         {
-            views[(IntPtr)p].SafeMemoryMappedViewHandle.ReleasePointer();
-            views[(IntPtr)p].Dispose();
+            MemoryMappedViewAccessor view = views[(IntPtr)p];
+            view.SafeMemoryMappedViewHandle.ReleasePointer();
+            view.Dispose();
             views.Remove((IntPtr)p);
             return 1;
         }
