@@ -25,7 +25,9 @@ public class ListingsTests : IDisposable
         Assert.DoesNotContain("Film", listings);
         Assert.DoesNotContain("Breakfast", listings);
         IAsyncResult result = client.Begindownload(new DateTime(2026, 12, 15, 0, 0, 0, DateTimeKind.Utc), new DateTime(2026, 12, 16, 0, 0, 0, DateTimeKind.Utc), null, null);
-        client.Enddownload(result);
+        listings = (string)client.Enddownload(result);
+        Assert.Contains("Breakfast", listings);
+        Assert.DoesNotContain("News", listings);
     }
 
     [Fact]

@@ -103,6 +103,8 @@ public class NativeTests
         Assert.Equal(1, recorder.EpgListingCount());
         Assert.Equal("stream from DVB-T 0\ntuned 506000 4164\ntuned 530000 8261\n", File.ReadAllText(file));
         Assert.Throws<FormatException>(() => recorder.SubmitTuningRequest("T:530000,BBC"));
+        recorder.StartRecording("DVB-T", 0, null, IntPtr.Zero, new ChannelTuning(0, "T:506000,4164"), 0, 0, 0, 0, false);
+        Assert.Equal(3, recorder.EpgListingCount());
     }
 
     [Fact]

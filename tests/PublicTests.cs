@@ -111,6 +111,8 @@ public class PublicTests
         channel.channelTuningRequest = "506000,4164:>BBC ONE";
         Assert.Equal("T:506000,4164:>BBC ONE", channel.channelTuningRequest);
         Assert.Equal("BBC ONE    (T:506000,4164:>BBC ONE)", channel.channelTuningRequestDisplay);
+        channel.channelTuningRequest = "714000:>";
+        Assert.Equal("T:714000:>", channel.channelTuningRequestDisplay);
         channel.channelSourceSubtitlePage = "888";
         Assert.Equal(0x888, channel.getChannelSourceSpecifics(7).subtitlePage);
         channel.channelSourceSubtitlePage = "zz";

@@ -37,6 +37,16 @@ public class SkinTests
         return false;
     }
 
+    private static int InkedWidth(Bitmap image)
+    {
+        int width = image.Width;
+        while (width > 0 && !Drawn(image, width - 1, 0, width, image.Height))
+        {
+            width--;
+        }
+        return width;
+    }
+
     [Fact]
     public void RendersEachElementOfACompositeImageWithBaseSkinFallbacks()
     {
@@ -55,6 +65,9 @@ public class SkinTests
         Assert.InRange(image.GetPixel(45, 15).A, 100, 160);
         Assert.Equal(0, image.GetPixel(75, 15).A);
         Assert.Same(image, skin.getNamedImage("All", Parameters()));
+        // An outline over 4 pixels wide is drawn as a path, and its text is as big as DrawText's.
+        int textWidth = InkedWidth((Bitmap)skin.getNamedImage("Text"));
+        Assert.InRange(InkedWidth((Bitmap)skin.getNamedImage("Outlined")), textWidth, textWidth + 5);
     }
 
     [Fact]
@@ -78,6 +91,7 @@ public class SkinTests
         Assert.Equal(Color.Blue.ToArgb(), ((SolidBrush)skin.getNamedFontBrush("Big")).Color.ToArgb());
         Assert.Equal(Color.Red.ToArgb(), ((SolidBrush)skin.getNamedFontBrush("Plain")).Color.ToArgb());
         Assert.IsType<LinearGradientBrush>(skin.getNamedBrush("Fade", new Rectangle(0, 0, 10, 10)));
+        Assert.Equal(Color.Yellow.ToArgb(), ((LinearGradientBrush)skin.getNamedBrush("Bell", new Rectangle(0, 0, 10, 10))).LinearColors[1].ToArgb());
         Assert.Equal(Color.Blue.ToArgb(), ((SolidBrush)skin.getNamedBrush("Sky")).Color.ToArgb());
         Assert.Same(Brushes.Green, skin.getNamedBrush("Unknown", Brushes.Green));
         Assert.Equal(Color.FromArgb(16, 32, 48), skin.getNamedColor("#102030"));
@@ -90,6 +104,7 @@ public class SkinTests
         Assert.Equal(new Size(100, 100), skin.getNamedImageSize("Nothing"));
         Assert.Equal(new Rectangle(50, 0, 30, 20), skin.getNamedImageElementRect("All", "title"));
         Assert.Equal(new Rectangle(50, 0, 30, 20), skin.getNamedImageElementRects("All")["title"]);
+        Assert.Equal(new Rectangle(2, 2, 6, 6), skin.getNamedImageElementRects("Dot")["centre"]);
     }
 
     [Fact]

@@ -97,6 +97,8 @@ namespace NativeUtilities
             recordingTransportStream = recordTransportStream;
             currentFilename = filename;
             pGB = NativeDefs.BuildGraph(cardType, board);
+            // Each graph gets its own EPG parser, made by its first tune.
+            mpeg2EPGParser = null;
             // The result is the file recorded into, or null when the channel can't be tuned.
             if (SubmitTuningRequest(channelTuning.digitalTuningRequest) != 0)
             {

@@ -58,8 +58,9 @@ namespace Zap2itDataDirect {
                         System.Xml.XmlConvert.ToString(endTime, System.Xml.XmlDateTimeSerializationMode.RoundtripKind)}, callback, asyncState);
         }
         
-        public void Enddownload(System.IAsyncResult asyncResult) {
-            this.EndInvoke(asyncResult);
+        public object Enddownload(System.IAsyncResult asyncResult) {
+            object[] results = this.EndInvoke(asyncResult);
+            return ((object)(results[0]));
         }
     }
 

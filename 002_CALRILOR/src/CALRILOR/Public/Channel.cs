@@ -145,12 +145,15 @@ namespace CALRILOR.Public
                 if (tuningRequest.IndexOf(":>") != -1)
                 {
                     tuningRequest = tuningRequest.Substring(tuningRequest.IndexOf(":>")+2);
-                    tuningRequest = tuningRequest + "    (" + ((ChannelSource)channelSourceSpecifics[lastCaptureSourceOID]).tuningRequest + ")";
 
                     if (tuningRequest == "")
                     {
                         //Not just display the deep database hash
                         tuningRequest = ((ChannelSource)channelSourceSpecifics[lastCaptureSourceOID]).tuningRequest;
+                    }
+                    else
+                    {
+                        tuningRequest = tuningRequest + "    (" + ((ChannelSource)channelSourceSpecifics[lastCaptureSourceOID]).tuningRequest + ")";
                     }
                 }
 

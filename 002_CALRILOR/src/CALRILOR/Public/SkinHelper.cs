@@ -569,8 +569,7 @@ namespace CALRILOR.Public
 				string colorText = node.Attributes.GetNamedItem("color").InnerText;
 
 				// The gradient format is "[Mode][SigmaBell-...]:colour1-colour2". The mode prefix
-				// picks the direction, with Horizontal as the default. colour2 is everything after
-				// the first "-" in the whole string.
+				// picks the direction, with Horizontal as the default.
 				if(colorText.IndexOf(":")!=-1)
 				{
 					LinearGradientMode lgm = LinearGradientMode.Horizontal;
@@ -600,7 +599,7 @@ namespace CALRILOR.Public
 					}
 					
 					Color color1 = this.getNamedColor(color1Text.Substring(0, color1Text.IndexOf("-")));
-					Color color2 = this.getNamedColor(colorText.Substring(colorText.IndexOf("-") + 1));
+					Color color2 = this.getNamedColor(color1Text.Substring(color1Text.IndexOf("-") + 1));
 					
 					// A gradient over a zero-width rectangle cannot be built, so a transparent
 					// brush stands in.
@@ -860,17 +859,15 @@ namespace CALRILOR.Public
 		public Hashtable getNamedImageElementRects(string name)
 		{
 			Hashtable rectTable = new Hashtable();
-			// Unlike the single lookups, a list of element rectangles is read only from the plugin
-			// skin. SelectNodes returns an empty list rather than null when nothing matches.
 			string xpath = @"/settings/CompositeImages/CompositeImage[@name=""" + name + @"""]" + @"/Element";
 			XmlNodeList nodes  =document.SelectNodes(xpath);
-			if(nodes == null)
+			if(nodes.Count == 0)
 			{
 				if(baseSkinDocument != null)
 				{
 					nodes = baseSkinDocument.SelectNodes(xpath);;
 				}
-				if(nodes == null)
+				if(nodes.Count == 0)
 				{
 					Logger.Error("Unable to find named image elements rects: " + xpath);
 				}
@@ -1488,10 +1485,8 @@ namespace CALRILOR.Public
 						{
 							Font namedFont = getNamedFont(textStyle);
 							GraphicsPath gp = new GraphicsPath();
-							// The font size is truncated to an int and passed to AddString as an
-							// em size, so path text can come out smaller than the DrawString
-							// version.
-							gp.AddString(text, namedFont.FontFamily, (int)namedFont.Style, (int)namedFont.Size, new RectangleF(pos.X, pos.Y, size.Width, size.Height), format);						
+							// AddString takes the em size in pixels, not in the font's points.
+							gp.AddString(text, namedFont.FontFamily, (int)namedFont.Style, namedFont.SizeInPoints * graphicsImage.DpiY / 72, new RectangleF(pos.X, pos.Y, size.Width, size.Height), format);						
 							graphicsImage.FillPath(new SolidBrush(this.getNamedColor(fillColor)), gp);						
 							graphicsImage.DrawPath(outlinePen, gp);						
 							gp.Dispose();
