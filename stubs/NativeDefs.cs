@@ -132,6 +132,14 @@ namespace NativeUtilities
             return (DirectPreview*)handle(preview);
         }
 
+        public static void delete_DirectPreview(DirectPreview* p)
+        {
+            // The preview stops showing in its window and its object is freed.
+            GCHandle handle = GCHandle.FromIntPtr((IntPtr)p);
+            ((Preview)handle.Target).window = IntPtr.Zero;
+            handle.Free();
+        }
+
         public static void useOverlayBitmap(DirectPreview* p, HWND__* window, HBITMAP__* bitmap)
         {
             target<Preview>(p).overlay = Image.FromHbitmap((IntPtr)bitmap);

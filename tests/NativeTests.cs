@@ -41,6 +41,8 @@ public class NativeTests
             preview.removeOverlay();
             Assert.Null(NativeDefs.preview.overlay);
             Assert.Equal(Color.FromArgb(0x10, 0x00, 0x10), preview.getTransparencyColor());
+            preview.Dispose();
+            Assert.Equal(IntPtr.Zero, NativeDefs.preview.window);
         }
     }
 

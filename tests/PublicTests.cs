@@ -70,15 +70,15 @@ public class PublicTests
         Assert.Equal(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Documents"), browser.DirectoryPath);
         StringBuilder title = new StringBuilder(260);
         IntPtr owner;
-        Assert.Equal(0x11, StubLastBrowse(title, title.Capacity, out owner));
+        Assert.Equal(0x13, StubLastBrowse(title, title.Capacity, out owner));
         Assert.Equal("Pick recordings", title.ToString());
         using (Form form = new Form())
         {
             browser.StartLocation = FolderBrowser.FolderID.Desktop;
-            browser.ShowNetworkFolders = false;
+            browser.ShowNetworkFolders = true;
             Assert.Equal(DialogResult.OK, browser.ShowDialog(form));
             Assert.Equal(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Desktop"), browser.DirectoryPath);
-            Assert.Equal(0x13, StubLastBrowse(title, title.Capacity, out owner));
+            Assert.Equal(0x11, StubLastBrowse(title, title.Capacity, out owner));
             Assert.Equal(form.Handle, owner);
         }
         browser.StartLocation = FolderBrowser.FolderID.MyComputer;

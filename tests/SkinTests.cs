@@ -2,7 +2,9 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using CALRILOR.Backend.Common;
 using CALRILOR.Public;
 using Microsoft.Win32;
@@ -68,6 +70,19 @@ public class SkinTests
         // An outline over 4 pixels wide is drawn as a path, and its text is as big as DrawText's.
         int textWidth = InkedWidth((Bitmap)skin.getNamedImage("Text"));
         Assert.InRange(InkedWidth((Bitmap)skin.getNamedImage("Outlined")), textWidth, textWidth + 5);
+        // The clock is redrawn when the short time changes, here each second.
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB") { DateTimeFormat = { ShortTimePattern = "HH:mm:ss" } };
+        try
+        {
+            Image clock = skin.getNamedImage("Clock");
+            Thread.Sleep(1100);
+            Assert.NotSame(clock, skin.getNamedImage("Clock"));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -82,8 +82,13 @@ namespace NativeUtilities
             }
         }
 
-        public void Dispose()
+        public unsafe void Dispose()
         {
+            if (pPreview != null)
+            {
+                NativeDefs.delete_DirectPreview(pPreview);
+                pPreview = null;
+            }
             GC.SuppressFinalize(this);
         }
     }

@@ -40,8 +40,7 @@ namespace CALRILOR.Public
         }
 
         /// <summary>
-        /// Identity is the OID alone. GetHashCode is not overridden, so hash-based collections will
-        /// not treat equal channels as the same key.
+        /// Identity is the OID alone, and so is the hash code.
         /// </summary>
         public override bool Equals(Object obj)
         {
@@ -58,6 +57,11 @@ namespace CALRILOR.Public
             {
                 return false;
             }
+        }
+
+        public override int GetHashCode()
+        {
+            return oid;
         }
 
         public int getPreferredChannelNumber()

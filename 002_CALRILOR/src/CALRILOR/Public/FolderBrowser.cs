@@ -46,10 +46,10 @@ namespace CALRILOR.Public
 		
 		private FolderID startLocation;
 		/// <summary>
-		/// Holds the flag bits passed to SHBrowseForFolder. Starting at 1 sets bit 0x1, so
-		/// OnlyFilesystem begins true and bit 0x2 begins clear.
+		/// Holds the flag bits passed to SHBrowseForFolder. Starting at 3 sets bits 0x1 and 0x2,
+		/// so OnlyFilesystem begins true and ShowNetworkFolders false.
 		/// </summary>
-		private int publicOptions = 1;
+		private int publicOptions = 3;
 
 		
 		/// <summary>

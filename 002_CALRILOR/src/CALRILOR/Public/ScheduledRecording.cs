@@ -59,7 +59,7 @@ namespace CALRILOR.Public
         }
 
         /// <summary>
-        /// Identity is the OID alone, as in Channel.
+        /// Identity is the OID alone, as in Channel, and so is the hash code.
         /// </summary>
         public override bool Equals(Object obj)
         {
@@ -76,6 +76,11 @@ namespace CALRILOR.Public
             {
                 return false;
             }
+        }
+
+        public override int GetHashCode()
+        {
+            return oid;
         }
 
         public int getOID()

@@ -24,6 +24,7 @@ namespace CALRILOR.Public
 		private Hashtable fontBrushCache;
 		private Hashtable namedBrushCache;
 		private Hashtable imageCache;
+		private string imageCacheMinute = null;
 
 		private static bool fixFPUMode = false;
 		private XmlDocument document = null;
@@ -1024,8 +1025,10 @@ namespace CALRILOR.Public
 					// This red cross marks a composite image that could not be found, so the gap
 					// shows on screen instead of raising an error.
 					Bitmap image2 = new Bitmap(20, 20);
-					Graphics.FromImage(image2).DrawLine(Pens.Red, 0, 0, 20, 20);
-					Graphics.FromImage(image2).DrawLine(Pens.Red, 0, 20, 20, 0);
+					Graphics graphicsCross = Graphics.FromImage(image2);
+					graphicsCross.DrawLine(Pens.Red, 0, 0, 20, 20);
+					graphicsCross.DrawLine(Pens.Red, 0, 20, 20, 0);
+					graphicsCross.Dispose();
 					return image2;
 				}
 			}
@@ -1044,13 +1047,17 @@ namespace CALRILOR.Public
 		
 		private int getNamedIntValue(string text, Hashtable parameters)
 		{
-			// "@name" values come first from an int parameter, then from NamedValues. If neither
-			// has it, int.Parse("@...") throws after the error is logged.
+			// "@name" values come first from an int or text parameter, then from NamedValues. If
+			// neither has it, int.Parse("@...") throws after the error is logged.
 			if(text[0] == '@')
 			{
 				if(parameters.ContainsKey(text) && parameters[text] is int)
 				{
 					return (int)parameters[text];
+				}
+				if(parameters[text] is string)
+				{
+					return int.Parse((string)parameters[text]);
 				}
 				string xpath = @"/settings/NamedValues/NamedValue[@name=""" + text.Substring(1) + @"""]";
 				XmlNode node  =document.SelectSingleNode(xpath);
@@ -1101,15 +1108,17 @@ namespace CALRILOR.Public
 				{
 					Logger.Error("Unable to find named image: " + xpath);
 					Bitmap image2 = new Bitmap(20, 20);
-					Graphics.FromImage(image2).DrawLine(Pens.Red, 0, 0, 20, 20);
-					Graphics.FromImage(image2).DrawLine(Pens.Red, 0, 20, 20, 0);
+					Graphics graphicsCross = Graphics.FromImage(image2);
+					graphicsCross.DrawLine(Pens.Red, 0, 0, 20, 20);
+					graphicsCross.DrawLine(Pens.Red, 0, 20, 20, 0);
+					graphicsCross.Dispose();
 					return image2;
 				}
 			}
 
 
-			// The clock placeholders are written into the caller's table. Because they are
-			// strings, they go into the cache key too, so the image is cached per minute.
+			// The clock placeholders are written into the caller's table, so nested composites
+			// draw the same time. getNamedImage keeps images for the current minute only.
 			if(!parameters.ContainsKey("@time"))
 			{
 				parameters["@time"] = DateTime.Now.ToShortTimeString();
@@ -1250,7 +1259,11 @@ namespace CALRILOR.Public
 						{
 							fillBrush = new SolidBrush(getNamedColor(borderColor));
 						}
-						DrawRoundRect(graphicsImage, new Pen(brush, borderWidth), fillBrush, pos.X, pos.Y, size.Width, size.Height, radius);
+						Pen borderPen = new Pen(brush, borderWidth);
+						DrawRoundRect(graphicsImage, borderPen, fillBrush, pos.X, pos.Y, size.Width, size.Height, radius);
+						borderPen.Dispose();
+						brush.Dispose();
+						fillBrush.Dispose();
 
 
 					}
@@ -1570,7 +1583,9 @@ namespace CALRILOR.Public
 								imageTemp = ((GetImageCallback)parameters[imageFilename] ).GetImage(parameters, imageFilename, (int)size.Width, (int)size.Height);
 								if(imageTemp != null && (imageTemp.Width < (int)size.Width || imageTemp.Height < (int)size.Height))
 								{
+									graphicsImage.CompositingMode = CompositingMode.SourceCopy;
 									graphicsImage.FillRectangle(Brushes.Transparent, new Rectangle(pos.X,pos.Y,size.Width,size.Height));
+									graphicsImage.CompositingMode = CompositingMode.SourceOver;
 								}
 							}
 							else
@@ -1621,10 +1636,12 @@ namespace CALRILOR.Public
 							}
 							Logger.Verbose("Skinhelper loading image from file: " + imagePath);
 							FileStream stream = new FileStream(imagePath, FileMode.Open, FileAccess.Read);
-							imageFile = Image.FromStream(stream);
-							// The stream is closed right after decoding, so the file is not
-							// locked. GDI+ may still need the stream for formats it decodes
-							// lazily.
+							MemoryStream imageStream = new MemoryStream();
+							stream.CopyTo(imageStream);
+							imageStream.Position = 0;
+							imageFile = Image.FromStream(imageStream);
+							// The file is closed right after reading, so it is not locked. GDI+
+							// reads the copy in memory, which stays open as long as the image.
 							stream.Close();
 
 							if(imageFile != null)
@@ -1715,11 +1732,26 @@ namespace CALRILOR.Public
 						break;
 				} // End of switch
 			} // End of for loop
+			graphicsImage.Dispose();
 			return image;
 		}
 
 		public Image getNamedImage(string name, Hashtable parameters)
 		{
+			// Composites are kept for the current minute only, so their clock text is redrawn
+			// and past minutes' images are let go. File images stay until ClearCache.
+			string minute = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString();
+			if(minute != imageCacheMinute)
+			{
+				imageCacheMinute = minute;
+				foreach(string key in new ArrayList(imageCache.Keys))
+				{
+					if(!key.StartsWith("FILE:"))
+					{
+						imageCache.Remove(key);
+					}
+				}
+			}
 			string nameKey = this.generateKeyName(name, parameters);
 			if(imageCache.Contains(nameKey))
 			{
