@@ -30,7 +30,7 @@ namespace NativeUtilities
             if (pPreview == null)
             {
                 ownerWindow = (HWND__*)form.Handle.ToPointer();
-                pPreview = NativeDefs.new_DirectPreview((HWND__*)form.Handle.ToPointer(), 0, countryCode, tuningType, channel);
+                pPreview = NativeDefs.new_DirectPreview(ownerWindow, 0, countryCode, tuningType, channel);
             }
         }
 
@@ -41,7 +41,7 @@ namespace NativeUtilities
                 // Throws if the image is not a Bitmap. Each call creates a new GDI bitmap handle
                 // that is not deleted here.
                 HBITMAP__* hBitmap = (HBITMAP__*)(image as Bitmap).GetHbitmap().ToPointer();
-                NativeDefs.useOverlayBitmap(pPreview, (HWND__*)ownerWindow, hBitmap);
+                NativeDefs.useOverlayBitmap(pPreview, ownerWindow, hBitmap);
             }
         }
 

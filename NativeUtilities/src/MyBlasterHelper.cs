@@ -41,11 +41,9 @@ namespace NativeUtilities
             {
                 p++;
             }
-            uint dwNumberOfBytesToWrite = (uint)(p - realCode);
-            NativeDefs.WriteFile(NativeDefs.myHandle, (int)dwNumberOfBytesToWrite, (byte*)realCode);
-            IntPtr value = new IntPtr(realCode);
+            NativeDefs.WriteFile(NativeDefs.myHandle, (int)(p - realCode), (byte*)realCode);
             // The unmanaged copy must be freed after the write or each call leaks it.
-            Marshal.FreeHGlobal(value);
+            Marshal.FreeHGlobal(pointerToCode);
         }
 
         public void Dispose()

@@ -733,7 +733,6 @@ namespace CALRILOR.Public
 
 
 			}
-			Type colType = System.Type.GetType("System.Drawing.Color");
 			Color tempColor = Color.White;
 			// A System.Drawing.Color property named exactly like the text, such as "Red", is used
 			// first. Only when none exists is the name looked up in NamedColors.
@@ -866,7 +865,7 @@ namespace CALRILOR.Public
 			{
 				if(baseSkinDocument != null)
 				{
-					nodes = baseSkinDocument.SelectNodes(xpath);;
+					nodes = baseSkinDocument.SelectNodes(xpath);
 				}
 				if(nodes.Count == 0)
 				{
@@ -908,7 +907,7 @@ namespace CALRILOR.Public
 			{
 				if(baseSkinDocument != null)
 				{
-					node = baseSkinDocument.SelectSingleNode(xpath);;
+					node = baseSkinDocument.SelectSingleNode(xpath);
 				}
 				if(node == null)
 				{
@@ -934,7 +933,7 @@ namespace CALRILOR.Public
 			{
 				if(baseSkinDocument != null)
 				{
-					node = baseSkinDocument.SelectSingleNode(xpath);;
+					node = baseSkinDocument.SelectSingleNode(xpath);
 				}
 				if(node == null)
 				{
@@ -961,7 +960,7 @@ namespace CALRILOR.Public
 			{
 				if(baseSkinDocument != null)
 				{
-					node = baseSkinDocument.SelectSingleNode(xpath);;
+					node = baseSkinDocument.SelectSingleNode(xpath);
 				}
 				if(node == null && standardBaseSkinDocument != null)
 				{
@@ -983,7 +982,7 @@ namespace CALRILOR.Public
 			{
 				if(baseSkinDocument != null)
 				{
-					node = baseSkinDocument.SelectSingleNode(xpath);;
+					node = baseSkinDocument.SelectSingleNode(xpath);
 				}
 				if(node == null && standardBaseSkinDocument != null)
 				{
@@ -1013,7 +1012,7 @@ namespace CALRILOR.Public
 			{
 				if(baseSkinDocument != null)
 				{
-					node = baseSkinDocument.SelectSingleNode(xpath);;
+					node = baseSkinDocument.SelectSingleNode(xpath);
 				}
 				if(node == null && standardBaseSkinDocument != null)
 				{
@@ -1065,7 +1064,7 @@ namespace CALRILOR.Public
 				{
 					if(baseSkinDocument != null)
 					{
-						node = baseSkinDocument.SelectSingleNode(xpath);;
+						node = baseSkinDocument.SelectSingleNode(xpath);
 					}
 					if(node == null && standardBaseSkinDocument != null)
 					{
@@ -1096,7 +1095,7 @@ namespace CALRILOR.Public
 					// Composites taken from the active BaseSkin load their images from the
 					// plugin's folder in the active skin, even when the plugin's file came from
 					// the standard skin.
-					node = baseSkinDocument.SelectSingleNode(xpath);;
+					node = baseSkinDocument.SelectSingleNode(xpath);
 					// Use the actual skin directory rather than standard
 					imageDirectory = originalResourceDirectory;
 				}
@@ -1283,7 +1282,7 @@ namespace CALRILOR.Public
 						int width = int.Parse(child.Attributes.GetNamedItem("width").InnerText);
 						
 						brush = new SolidBrush(getNamedColor(colour1));
-						graphicsImage.DrawLine(new Pen(brush, (float)width), x1, y1, x2, y2);
+						graphicsImage.DrawLine(new Pen(brush, width), x1, y1, x2, y2);
 						break;
 					}
 
@@ -1580,8 +1579,8 @@ namespace CALRILOR.Public
 							if(parameters[imageFilename] is GetImageCallback)
 							{
 
-								imageTemp = ((GetImageCallback)parameters[imageFilename] ).GetImage(parameters, imageFilename, (int)size.Width, (int)size.Height);
-								if(imageTemp != null && (imageTemp.Width < (int)size.Width || imageTemp.Height < (int)size.Height))
+								imageTemp = ((GetImageCallback)parameters[imageFilename] ).GetImage(parameters, imageFilename, size.Width, size.Height);
+								if(imageTemp != null && (imageTemp.Width < size.Width || imageTemp.Height < size.Height))
 								{
 									graphicsImage.CompositingMode = CompositingMode.SourceCopy;
 									graphicsImage.FillRectangle(Brushes.Transparent, new Rectangle(pos.X,pos.Y,size.Width,size.Height));

@@ -14,8 +14,7 @@ namespace ObvaRo.USB
             StringBuilder obuf = new StringBuilder();
             obuf.Append(p1);
             obuf.Append(p2);
-            String outBuffer = obuf.ToString();
-            return outBuffer;
+            return obuf.ToString();
         }
         /// <summary>
         /// Copies len bytes from native memory into a new managed array; data must point to at
@@ -24,8 +23,7 @@ namespace ObvaRo.USB
         protected unsafe static Array UnmanagedToManagedByte(byte* data, UInt32 len)
         {
             UInt32 i;
-            Byte[] buf = null;
-            buf = new Byte[len];
+            Byte[] buf = new Byte[len];
             buf.Initialize();
             for (i = 0; i < len; i++)
             {
@@ -50,16 +48,14 @@ namespace ObvaRo.USB
         }
         public String GetDeviceName()
         {
-            String retVal = devName;
-            return retVal;
+            return devName;
         }
         public Array GetStringDescriptors(byte noDesc)
         {
             int i;
             String str = null;
-            ArrayList h = null;
             // Capacity is only a hint; the list still grows if needed.
-            h = new ArrayList(noDesc);
+            ArrayList descriptors = new ArrayList(noDesc);
             // Descriptor indexes start at 1, and the loop stops at the first index that returns
             // null, so the result may hold fewer than noDesc strings; noDesc of 0 gives an empty
             // array.
@@ -70,10 +66,9 @@ namespace ObvaRo.USB
                 {
                     break;
                 }
-                h.Add(str);
+                descriptors.Add(str);
             }
-            Object[] retVal = h.ToArray();
-            return retVal;
+            return descriptors.ToArray();
         }
         /// <summary>
         /// Suppresses finalization first so the cleanup in Finalize runs once, not again from the
