@@ -14,22 +14,22 @@ internal class Module : Object
     /// zero results, never as exceptions.
     /// </summary>
     [DllImport("kernel32.dll"), MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public extern unsafe static void* CreateFileA(sbyte* p0, uint p1, uint p2, _SECURITY_ATTRIBUTES* p3, uint p4, uint p5, void* p6);
+    public extern unsafe static void* CreateFileA(sbyte* lpFileName, uint dwDesiredAccess, uint dwShareMode, _SECURITY_ATTRIBUTES* lpSecurityAttributes, uint dwCreationDisposition, uint dwFlagsAndAttributes, void* hTemplateFile);
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public extern unsafe static void* realloc(void* p0, uint p1);
+    public extern unsafe static void* realloc(void* memblock, uint size);
     [DllImport("msvcrt.dll"), MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public extern unsafe static void free(void* p0);
+    public extern unsafe static void free(void* memblock);
     /// <summary>
     /// Returns nonzero on success; callers must not close the same handle twice.
     /// </summary>
     [DllImport("kernel32.dll"), MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public extern unsafe static int CloseHandle(void* p0);
+    public extern unsafe static int CloseHandle(void* hObject);
     [DllImport("kernel32.dll"), MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public extern unsafe static int DeviceIoControl(void* p0, uint p1, void* p2, uint p3, void* p4, uint p5, uint* p6, _OVERLAPPED* p7);
+    public extern unsafe static int DeviceIoControl(void* hDevice, uint dwIoControlCode, void* lpInBuffer, uint nInBufferSize, void* lpOutBuffer, uint nOutBufferSize, uint* lpBytesReturned, _OVERLAPPED* lpOverlapped);
     [DllImport("msvcrt.dll"), MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public extern unsafe static void* malloc(uint p0);
+    public extern unsafe static void* malloc(uint size);
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public extern unsafe static void delete(void* p0);
+    public extern unsafe static void delete(void* memblock);
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public extern unsafe static void* @new(uint p0);
+    public extern unsafe static void* @new(uint size);
 }

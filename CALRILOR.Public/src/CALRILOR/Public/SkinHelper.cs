@@ -1192,9 +1192,9 @@ namespace CALRILOR.Public
 				{
 					case "DrawRoundedRect":
 					{
-						string name1 = child.Attributes.GetNamedItem("loc").InnerText;
-						int x1 = int.Parse(name1.Substring(0, name1.IndexOf(",")).Trim());
-						int y1 = int.Parse(name1.Substring(name1.IndexOf(",") + 1).Trim());
+						string locText = child.Attributes.GetNamedItem("loc").InnerText;
+						int x1 = int.Parse(locText.Substring(0, locText.IndexOf(",")).Trim());
+						int y1 = int.Parse(locText.Substring(locText.IndexOf(",") + 1).Trim());
 						pos = new Point(x1, y1);
 						text = child.Attributes.GetNamedItem("size").InnerText;
 						x1 = int.Parse(text.Substring(0, text.IndexOf(",")).Trim());
@@ -1270,13 +1270,13 @@ namespace CALRILOR.Public
 
 					case "DrawLine":
 					{
-						string name1 = child.Attributes.GetNamedItem("point1").InnerText;
-						int x1 = int.Parse(name1.Substring(0, name1.IndexOf(",")).Trim());
-						int y1 = int.Parse(name1.Substring(name1.IndexOf(",") + 1).Trim());
+						string pointText = child.Attributes.GetNamedItem("point1").InnerText;
+						int x1 = int.Parse(pointText.Substring(0, pointText.IndexOf(",")).Trim());
+						int y1 = int.Parse(pointText.Substring(pointText.IndexOf(",") + 1).Trim());
 						Point point1 = new Point(x1, y1);
-						name1 = child.Attributes.GetNamedItem("point2").InnerText;
-						int x2 = int.Parse(name1.Substring(0, name1.IndexOf(",")).Trim());
-						int y2 = int.Parse(name1.Substring(name1.IndexOf(",") + 1).Trim());
+						pointText = child.Attributes.GetNamedItem("point2").InnerText;
+						int x2 = int.Parse(pointText.Substring(0, pointText.IndexOf(",")).Trim());
+						int y2 = int.Parse(pointText.Substring(pointText.IndexOf(",") + 1).Trim());
 						Point point2 = new Point(x2, y2);
 						string colour1 = child.Attributes.GetNamedItem("color").InnerText;
 						int width = int.Parse(child.Attributes.GetNamedItem("width").InnerText);
@@ -1288,9 +1288,9 @@ namespace CALRILOR.Public
 
 					case "DrawEllipse":
 					{
-						string name1 = child.Attributes.GetNamedItem("loc").InnerText;
-						int x1 = int.Parse(name1.Substring(0, name1.IndexOf(",")).Trim());
-						int y1 = int.Parse(name1.Substring(name1.IndexOf(",") + 1).Trim());
+						string locText = child.Attributes.GetNamedItem("loc").InnerText;
+						int x1 = int.Parse(locText.Substring(0, locText.IndexOf(",")).Trim());
+						int y1 = int.Parse(locText.Substring(locText.IndexOf(",") + 1).Trim());
 						pos = new Point(x1, y1);
 						text = child.Attributes.GetNamedItem("size").InnerText;
 						x1 = int.Parse(text.Substring(0, text.IndexOf(",")).Trim());
@@ -1346,9 +1346,9 @@ namespace CALRILOR.Public
 					case "DrawText":
 					{
 
-						string name1 = child.Attributes.GetNamedItem("loc").InnerText;
-						int x1 = int.Parse(name1.Substring(0, name1.IndexOf(",")).Trim());
-						int y1 = int.Parse(name1.Substring(name1.IndexOf(",") + 1).Trim());
+						string locText = child.Attributes.GetNamedItem("loc").InnerText;
+						int x1 = int.Parse(locText.Substring(0, locText.IndexOf(",")).Trim());
+						int y1 = int.Parse(locText.Substring(locText.IndexOf(",") + 1).Trim());
 						pos = new Point(x1, y1);
 						text = child.Attributes.GetNamedItem("size").InnerText;
 						x1 = int.Parse(text.Substring(0, text.IndexOf(",")).Trim());
@@ -1413,9 +1413,9 @@ namespace CALRILOR.Public
 
 					case "DrawTextWithOutline":
 					{
-						string name1 = child.Attributes.GetNamedItem("loc").InnerText;
-						int x1 = int.Parse(name1.Substring(0, name1.IndexOf(",")).Trim());
-						int y1 = int.Parse(name1.Substring(name1.IndexOf(",") + 1).Trim());
+						string locText = child.Attributes.GetNamedItem("loc").InnerText;
+						int x1 = int.Parse(locText.Substring(0, locText.IndexOf(",")).Trim());
+						int y1 = int.Parse(locText.Substring(locText.IndexOf(",") + 1).Trim());
 						pos = new Point(x1, y1);
 						text = child.Attributes.GetNamedItem("size").InnerText;
 						x1 = int.Parse(text.Substring(0, text.IndexOf(",")).Trim());
@@ -1508,9 +1508,9 @@ namespace CALRILOR.Public
 
 					case "DrawCompositeImage":
 					{
-						string name1 = child.Attributes.GetNamedItem("loc").InnerText;
-						int x1 = int.Parse(name1.Substring(0, name1.IndexOf(",")).Trim());
-						int y1 = int.Parse(name1.Substring(name1.IndexOf(",") + 1).Trim());
+						string locText = child.Attributes.GetNamedItem("loc").InnerText;
+						int x1 = int.Parse(locText.Substring(0, locText.IndexOf(",")).Trim());
+						int y1 = int.Parse(locText.Substring(locText.IndexOf(",") + 1).Trim());
 						pos = new Point(x1, y1);
 						text = child.Attributes.GetNamedItem("size").InnerText;
 						x1 = int.Parse(text.Substring(0, text.IndexOf(",")).Trim());
@@ -1561,9 +1561,9 @@ namespace CALRILOR.Public
 
 					case "DrawImage":
 					{
-						string name1 = child.Attributes.GetNamedItem("loc").InnerText;
-						int x1 = int.Parse(name1.Substring(0, name1.IndexOf(",")).Trim());
-						int y1 = int.Parse(name1.Substring(name1.IndexOf(",") + 1).Trim());
+						string locText = child.Attributes.GetNamedItem("loc").InnerText;
+						int x1 = int.Parse(locText.Substring(0, locText.IndexOf(",")).Trim());
+						int y1 = int.Parse(locText.Substring(locText.IndexOf(",") + 1).Trim());
 						pos = new Point(x1, y1);
 						text = child.Attributes.GetNamedItem("size").InnerText;
 						x1 = int.Parse(text.Substring(0, text.IndexOf(",")).Trim());
@@ -1658,9 +1658,9 @@ namespace CALRILOR.Public
 
 					case "DrawRect":
 					{
-						string name1 = child.Attributes.GetNamedItem("loc").InnerText;
-						int x1 = int.Parse(name1.Substring(0, name1.IndexOf(",")).Trim());
-						int y1 = int.Parse(name1.Substring(name1.IndexOf(",") + 1).Trim());
+						string locText = child.Attributes.GetNamedItem("loc").InnerText;
+						int x1 = int.Parse(locText.Substring(0, locText.IndexOf(",")).Trim());
+						int y1 = int.Parse(locText.Substring(locText.IndexOf(",") + 1).Trim());
 						pos = new Point(x1, y1);
 						text = child.Attributes.GetNamedItem("size").InnerText;
 						x1 = int.Parse(text.Substring(0, text.IndexOf(",")).Trim());

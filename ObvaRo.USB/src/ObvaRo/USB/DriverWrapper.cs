@@ -9,11 +9,11 @@ namespace ObvaRo.USB
     public partial class DriverWrapper
     {
         protected String devName;
-        protected static String BuildMessage(String p1, String p2)
+        protected static String BuildMessage(String message, String detail)
         {
             StringBuilder obuf = new StringBuilder();
-            obuf.Append(p1);
-            obuf.Append(p2);
+            obuf.Append(message);
+            obuf.Append(detail);
             return obuf.ToString();
         }
         /// <summary>
